@@ -115,7 +115,7 @@ namespace TF2OPAutoBump
                         // The link string is passed to the shell, which opens a URL in the default
                         // handler. Any exception here ends the program instead of skipping that
                         // link.
-                        Process.Start(link + "/bump");
+                        Process.Start(new ProcessStartInfo(link + "/bump") { UseShellExecute = true });
                     }
                     catch
                     {
